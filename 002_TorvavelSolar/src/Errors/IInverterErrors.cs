@@ -1,0 +1,7 @@
+namespace Torvavel.Solar.Errors
+{
+    public interface IInverterErrors
+    {
+        Error GetError(byte deviceType, int errorCode);
+    }
+}
