@@ -136,7 +136,7 @@ namespace Torvavel.Conversion
             var length = upper - lower + 1;
             unchecked
             {
-                var ones = (uint)((1 << length) - 1);
+                var ones = (uint)((1L << length) - 1);
                 var mask = ones << lower;
                 return mask;
             }

@@ -39,7 +39,7 @@ namespace Torvavel.Extensions
             var length = upper - lower + 1;
             unchecked
             {
-                var ones = (1 << length) - 1;
+                var ones = (int)((1L << length) - 1);
                 var mask = ones << lower;
                 return mask;
             }
