@@ -7,6 +7,7 @@ namespace Torvavel.Solar.DeviceFamilies
         IgPlus = 2,
         Cerbo = 3,
         MeCerbo = 4,
-        ReCerbo = 5
+        ReCerbo = 5,
+        Standard = 6
     }
 }

@@ -27,8 +27,8 @@ namespace Torvavel.Solar.DeviceFamilies
 
         static LocalNetHelper()
         {
-            FirstInverterNodeType = LnConstantsSolar.NtWechselrichter.Min();
-            FirstSensorCardNodeType = LnConstantsSolar.NtSensorkarten.Min();
+            FirstInverterNodeType = LnSolarConstants.NtWechselrichter.Min();
+            FirstSensorCardNodeType = LnSolarConstants.NtSensorkarten.Min();
 
             InverterXmlListItems = GetAllInverterXmlListItems();
             InverterXmlListItemsAdditional = GetAllInverterXmlListItemsAdditional();
@@ -121,7 +121,7 @@ namespace Torvavel.Solar.DeviceFamilies
 
             if (Convert.ToBoolean(GetValueFromElement(xElement, "region_nafta")))
                 inverterXmlItem.Regions |= InverterRegions.Nafta;
-            if (Convert.ToBoolean(GetValueFromElement(xElement, "region_nafta")))
+            if (Convert.ToBoolean(GetValueFromElement(xElement, "region_eu")))
                 inverterXmlItem.Regions |= InverterRegions.Eu;
             if (Convert.ToBoolean(GetValueFromElement(xElement, "region_asia")))
                 inverterXmlItem.Regions |= InverterRegions.Asia;

@@ -7,16 +7,23 @@ namespace Torvavel.Solar.Extensions
 
     public static class ArrayExtensions
     {
-        public static byte[] ExtendTo(this byte[] bytes, int byteCount, Endian endian = Endian.LittleEndian)
+        public static byte[] ExtendTo(this byte[] bytes, int byteCount, Endian endian = Endian.Little)
         {
             if (bytes.Length == byteCount)
                 return bytes;
 
             var ext = new byte[byteCount - bytes.Length];
 
-            if (endian == Endian.LittleEndian)
-                return ext.Concat(bytes).ToArray();
-            return bytes.Concat(ext).ToArray();
+            if (endian == Endian.Little)
+                return bytes.Concat(ext).ToArray();
+            return ext.Concat(bytes).ToArray();
+        }
+
+        public static byte[] Reverse(this byte[] bytes)
+        {
+            var reversed = (byte[])bytes.Clone();
+            System.Array.Reverse(reversed);
+            return reversed;
         }
 
         public static string ToByteArrayString(this byte[] bytes, string separator = " ")

@@ -11,13 +11,13 @@ namespace Torvavel.Solar.Security
 
         public static BigInteger GetBigRandomNumber(BigInteger max)
         {
-            byte[] bStorage = max.AsByteArray(Conversion.Endian.BigEndian);
+            byte[] bStorage = max.AsByteArray(Conversion.Endian.Big);
 
             var randomNumberBytes = new byte[bStorage.Length];
             CryptoServiceProvider.GetBytes(randomNumberBytes);
-            BigInteger randomNumber = randomNumberBytes.AsUnsignedBigInteger(Conversion.Endian.BigEndian);
+            BigInteger randomNumber = randomNumberBytes.AsUnsignedBigInteger(Conversion.Endian.Big);
 
-            if (randomNumber > max)
+            if (randomNumber >= max)
                 return randomNumber % max;
 
             Debug.Assert((randomNumber < max));
@@ -32,9 +32,9 @@ namespace Torvavel.Solar.Security
 
         public static BigInteger CalculateB(BigInteger g, BigInteger b, BigInteger p)
         {
-            var g2 = g.Sign < 0 ? g.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.BigEndian) : g;
-            var b2 = b.Sign < 0 ? b.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.BigEndian) : b;
-            var p2 = p.Sign < 0 ? p.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.BigEndian) : p;
+            var g2 = g.Sign < 0 ? g.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.Big) : g;
+            var b2 = b.Sign < 0 ? b.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.Big) : b;
+            var p2 = p.Sign < 0 ? p.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.Big) : p;
 
             var retVal = BigInteger.ModPow(g2, b2, p2);
             return retVal;
@@ -42,9 +42,9 @@ namespace Torvavel.Solar.Security
 
         public static BigInteger CalculateKey(BigInteger A, BigInteger b, BigInteger p)
         {
-            var A2 = A.Sign < 0 ? A.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.BigEndian) : A;
-            var b2 = b.Sign < 0 ? b.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.BigEndian) : b;
-            var p2 = p.Sign < 0 ? p.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.BigEndian) : p;
+            var A2 = A.Sign < 0 ? A.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.Big) : A;
+            var b2 = b.Sign < 0 ? b.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.Big) : b;
+            var p2 = p.Sign < 0 ? p.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.Big) : p;
 
             var retVal = BigInteger.ModPow(A2, b2, p2);
             return retVal;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Torvavel.Solar.Models;
 
 namespace Torvavel.Solar.Units
 {
