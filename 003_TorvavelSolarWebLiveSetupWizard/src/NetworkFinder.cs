@@ -56,7 +56,7 @@ namespace Torvavel.SolarWeb.Live.SetupWizard
             Task.Factory.StartNew(async () =>
             {
                 UpdateNetworkList();
-                await TaskEx.Delay(5 * 1000);
+                await Task.Delay(5 * 1000);
             });
         }
         #endregion

@@ -55,7 +55,7 @@ namespace Torvavel.Tests
             {
                 server.Prefixes.Add(prefix);
                 server.Start();
-                var serving = Task.Run(() =>
+                Task.Run(() =>
                 {
                     for (var i = 0; i < 3; i++)
                     {
@@ -71,7 +71,6 @@ namespace Torvavel.Tests
                 Assert.StartsWith("\r\n  <?xml", service.Get(prefix + "text"));
                 Assert.Equal("ü", service.GetXml(prefix + "xml").Root.Value);
                 Assert.Throws<WebException>(() => service.Get(prefix + "missing"));
-                serving.Wait(5000);
             }
         }
     }
