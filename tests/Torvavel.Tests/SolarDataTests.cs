@@ -16,11 +16,11 @@ namespace Torvavel.Tests
         {
             var expected = new[]
             {
-                Tuple.Create(96, DeviceFamily.Inverter), Tuple.Create(195, DeviceFamily.Inverter), Tuple.Create(80, DeviceFamily.Inverter),
+                Tuple.Create(96, DeviceFamily.Inverter), Tuple.Create(195, DeviceFamily.Inverter), Tuple.Create(196, DeviceFamily.Inverter),
                 Tuple.Create(3, DeviceFamily.StringControl), Tuple.Create(51, DeviceFamily.Sensorcard), Tuple.Create(1, DeviceFamily.BusMaster),
                 Tuple.Create(62, DeviceFamily.RemoteControl), Tuple.Create(32, DeviceFamily.PublicDisplay), Tuple.Create(16, DeviceFamily.PcProgram),
                 Tuple.Create(17, DeviceFamily.PcProgram), Tuple.Create(61, DeviceFamily.Interface), Tuple.Create(14, DeviceFamily.WindowsPc),
-                Tuple.Create(200, DeviceFamily.Unknown)
+                Tuple.Create(220, DeviceFamily.Unknown)
             };
             foreach (var pair in expected)
                 Assert.Equal(pair.Item2, LocalNetHelper.GetDeviceFamily((byte)pair.Item1));
@@ -49,10 +49,10 @@ namespace Torvavel.Tests
             Assert.Equal("Torvavel Sensor Card", sensorCard.ProductName);
             Assert.False(LocalNetHelper.IsInverter(sensorCard));
 
-            var unknown = LocalNetHelper.GetDeviceInfo(200, 7);
+            var unknown = LocalNetHelper.GetDeviceInfo(220, 7);
             Assert.Equal(DeviceFamily.Unknown, unknown.DeviceFamilyInfo.DeviceFamily);
             Assert.Equal("UnknownProduct", unknown.ProductName);
-            Assert.Equal(new byte[] { 200 }, unknown.NodeTypes);
+            Assert.Equal(new byte[] { 220 }, unknown.NodeTypes);
         }
 
         [Fact]
@@ -64,6 +64,7 @@ namespace Torvavel.Tests
             Assert.Equal("Unknown_96_99", LocalNetHelper.GetStandardDeviceName(96, 99));
 
             Assert.Equal(2, LocalNetHelper.GetDeviceAddress(98));
+            Assert.Equal(101, LocalNetHelper.GetDeviceAddress(197));
             Assert.Equal(2, LocalNetHelper.GetDeviceAddress(53));
             Assert.Equal(5, LocalNetHelper.GetDeviceAddress(3, 5));
             Assert.Null(LocalNetHelper.GetDeviceAddress(1));

@@ -3,8 +3,9 @@ using System.Linq;
 namespace Torvavel.Solar.DeviceFamilies
 {
     /// <summary>
-    /// LocalNet node types by device family. No node type belongs to two families; inverters and
-    /// sensor cards are each one run of consecutive node types, numbered from the run's first.
+    /// LocalNet node types by device family. No node type belongs to two families. Sensor cards are one
+    /// run of consecutive node types, and so are inverters with island inverters right after them; each
+    /// run is numbered from its first node type, so every inverter has an address of its own.
     /// </summary>
     public static class LnSolarConstants
     {
@@ -17,7 +18,7 @@ namespace Torvavel.Solar.DeviceFamilies
         public static readonly byte[] NtSensorkarten = Run(51, 10);
         public static readonly byte[] NtInterface = { 61 };
         public static readonly byte[] NtFernsteuerung = { 62 };
-        public static readonly byte[] NtInselwechselrichter = Run(80, 10);
+        public static readonly byte[] NtInselwechselrichter = Run(196, 10);
         public static readonly byte[] NtWechselrichter = Run(96, 100);
 
         private static byte[] Run(int first, int count)
