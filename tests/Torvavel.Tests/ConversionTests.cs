@@ -24,7 +24,8 @@ namespace Torvavel.Tests
             Assert.Equal(crc.Crc, Crc8.GetCrc(data));
             Assert.Equal(crc.Crc, Crc8.GetCrc(data.AsEnumerable()));
             Assert.Equal(Crc8.GetCrc(data, 2), Crc8.GetCrc(data, 0, 2));
-            Assert.Equal((byte)(Crc8.Crc8Table[0x02] ^ Crc8.Crc8Table[0x03]), Crc8.GetCrc(data, 2, 2));
+            Assert.Equal(Crc8.Crc8Table[Crc8.Crc8Table[0x02] ^ 0x03], Crc8.GetCrc(data, 2, 2));
+            Assert.NotEqual(Crc8.GetCrc(new byte[] { 0x03, 0x02 }), Crc8.GetCrc(data, 2, 2));
             Assert.Equal(0, Crc8.GetCrc(Enumerable.Empty<byte>()));
         }
 

@@ -107,6 +107,8 @@ namespace Torvavel.Tests
 
                 Assert.Equal(Path.Combine("d1", "d2", "c.log"), c.GetRelativePathTo(root));
                 Assert.Equal("", root.GetRelativePathTo(root));
+                Assert.Equal(Path.Combine("d1", "d2", "c.log"), c.GetRelativePathTo(root + Path.DirectorySeparatorChar));
+                Assert.Throws<ArgumentException>(() => c.GetRelativePathTo(Path.Combine(root, "d3")));
                 Assert.Throws<ArgumentException>(() => "d1".GetRelativePathTo(root));
                 Assert.Throws<ArgumentNullException>(() => c.GetRelativePathTo(null));
             }

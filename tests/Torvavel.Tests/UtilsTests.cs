@@ -20,8 +20,7 @@ namespace Torvavel.Tests
             var ran = false;
             var output = new StringWriter();
             var console = Console.Out;
-            // Mono frees a named mutex disposed while still owned only when its thread ends, and
-            // the handles of the refused starts only when they are finalized.
+            // Mono frees a named mutex disposed while still owned only when its thread ends.
             var holder = new Thread(() =>
             {
                 using (SingleInstanceApplicationEx.Start(id))
@@ -34,8 +33,6 @@ namespace Torvavel.Tests
             });
             holder.Start();
             holder.Join();
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
             Assert.False(ran);
             Assert.Equal(id + " is already running.", output.ToString().Trim());
 

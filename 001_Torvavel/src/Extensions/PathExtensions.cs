@@ -64,6 +64,8 @@ namespace Torvavel.Extensions
             if (!Path.IsPathRooted(path)) throw new ArgumentException("path should be an absolute path.");
             if (!Path.IsPathRooted(dir)) throw new ArgumentException("dir should be an absolute path.");
 
+            if (dir.Length > Path.GetPathRoot(dir).Length) dir = dir.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+
             var relPath = string.Empty;
             // The comparison ignores case; for path C:\data\x\y.txt and dir C:\data it prepends
             // y.txt, then x, giving x\y.txt, and equal inputs give an empty string.
@@ -72,6 +74,7 @@ namespace Torvavel.Extensions
                 relPath = Path.Combine(Path.GetFileName(path), relPath);
                 path = Path.GetDirectoryName(path);
             }
+            if (path == null) throw new ArgumentException("dir should contain path.");
             return relPath;
         }
     }

@@ -63,7 +63,11 @@ namespace Torvavel.Utils
             bool firstInstance;
             // The caller owns the returned mutex and holds the name until it disposes it.
             var mutex = new Mutex(true, applicationId, out firstInstance);
-            if (!firstInstance) throw new ApplicationAlreadyRunningException(applicationId);
+            if (!firstInstance)
+            {
+                mutex.Dispose();
+                throw new ApplicationAlreadyRunningException(applicationId);
+            }
 
             return mutex;
         }

@@ -1,6 +1,6 @@
 /*
- * Computes a one-byte check value over binary data by XORing, for each byte, that byte's entry in
- * a fixed 256-entry table into a running value. Callers either feed bytes step by step into an
+ * Computes a one-byte check value over binary data: for each byte, the running value becomes the
+ * entry of a fixed 256-entry table at that byte XOR the running value. Callers either feed bytes step by step into an
  * instance (Clear, Add, AddRange, then read Crc) or use the static GetCrc overloads. Those
  * overloads build a throwaway instance or fold the table in the same way, so both paths give the
  * same value for the same bytes.
@@ -13,8 +13,8 @@ namespace Torvavel.Algorithms.Crc
     public class Crc8
     {
         /// <summary>
-        /// Indexed directly by the input byte, so every byte value 0..255 has an entry; entry 0 is
-        /// 0x00, so zero bytes leave the running value unchanged.
+        /// Indexed by the input byte XOR the running value, so every value 0..255 has an entry; entry
+        /// 0 is 0x00, so zero bytes leave a zero running value unchanged.
         /// </summary>
         public static byte[] Crc8Table =
         {
@@ -53,9 +53,9 @@ namespace Torvavel.Algorithms.Crc
 
         public void Add(byte b)
         {
-            // Adding 0x01 to a cleared instance yields Crc8Table[1], 0x69; the result is always
-            // the XOR of the entries of all bytes added since the last Clear.
-            _crc = (byte)(_crc ^ Crc8Table[b]);
+            // Adding 0x01 to a cleared instance yields Crc8Table[1], 0x69; each later byte is
+            // folded into that, so the order of the bytes counts.
+            _crc = Crc8Table[_crc ^ b];
         }
 
         public void AddRange(byte[] data)
@@ -84,7 +84,7 @@ namespace Torvavel.Algorithms.Crc
         public static byte GetCrc(IEnumerable<byte> data)
         {
             // Seeded with 0, so an empty sequence returns 0, the same as a cleared instance.
-            return data.Aggregate((byte)0, (crc, b) => (byte)(crc ^ Crc8Table[b]));
+            return data.Aggregate((byte)0, (crc, b) => Crc8Table[crc ^ b]);
         }
 
         public static byte GetCrc(byte[] data, int count)
