@@ -40,12 +40,14 @@ namespace Torvavel.Tests
                 args.IrrValues[night] = new DataPoint { Value = 0, Valid = true, Duration = TimeSpan.FromMinutes(5) };
                 args.PowerValues[night] = new DataPoint { Value = 3000, Valid = true, Duration = TimeSpan.FromMinutes(5) };
             }
+            // the first night's irradiance is invalid, so only the second one counts
+            args.IrrValues[Morning.AddHours(12)].Valid = false;
 
             var result = new FaultFinder(args).Analyze();
 
             var error = Assert.Single(result.Errors);
             Assert.Equal(FaultFinder.ErrorType.SensorShortCircuitError, error.Type);
-            Assert.Equal(Morning.AddHours(12), error.DateTime);
+            Assert.Equal(Morning.AddHours(13), error.DateTime);
             Assert.Equal(5, result.Pqa, 9);
             Assert.Equal(400, result.Vqa, 9);
             Assert.Equal(120, result.PowerQuotientsVoltage.Count);

@@ -81,8 +81,16 @@ namespace Torvavel.Tests
             Assert.Equal(keyOfA, DiffieHellman.CalculateKey(publicA, b, p));
             Assert.Equal(BigInteger.ModPow(g, a * b, p), keyOfA);
 
+            // a modulus whose top bit is set arrives as a negative number: 0x800B, read as -32757
+            var negative = new BigInteger(new byte[] { 0x0B, 0x80 });
+            Assert.Equal(BigInteger.ModPow(g, b, 0x800B), DiffieHellman.CalculateB(g, b, negative));
+            Assert.Equal(BigInteger.ModPow(publicA, b, 0x800B), DiffieHellman.CalculateKey(publicA, b, negative));
+
             for (var i = 0; i < 20; i++)
                 Assert.InRange(DiffieHellman.GetBigRandomNumber(1000), 0, 999);
+            // 0 to 199 from one random byte: 0 to 55 would come twice as often by the remainder alone
+            var low = Enumerable.Range(0, 2000).Count(i => DiffieHellman.GetBigRandomNumber(200) < 56);
+            Assert.InRange(low, 440, 680);
         }
 
         private static byte[] Block(BlockIdentification id, byte[] data, uint next)

@@ -54,12 +54,14 @@ namespace Torvavel.Tests
             Assert.Equal(Unit.Power_W, UnitMapper.GetBaseUnit(0x0e));
             Assert.Equal(Unit.Unknown, UnitMapper.GetUnit(0x7f04));
             Assert.Equal(0x0e07, UnitMapper.GetValue(Unit.Power_kW));
+            Assert.Equal(0x1807, UnitMapper.GetValue(Unit.Weight_t));
 
             Assert.Equal("°C", UnitStrings.Get(Unit.Temperature_C));
             Assert.Equal("kWh/kWp", UnitStrings.Get(Unit.NormEnergy_kWh_per_kWp));
             Assert.Equal("999", UnitStrings.Get((Unit)999));
 
             Assert.Equal(SensorType.Power, SensorMapper.GetTypeFromUnit(Unit.Power_kW));
+            Assert.Equal(SensorType.Power, SensorMapper.GetTypeFromUnit(Unit.Power_MW));
             Assert.Equal(SensorType.Temperature, SensorMapper.GetTypeFromUnit(Unit.Temperature_F));
             Assert.Equal(SensorType.Unknown, SensorMapper.GetTypeFromUnit(Unit.WattPeak));
         }

@@ -42,6 +42,7 @@ namespace Torvavel.Solar.Algorithms
                 // check random number if it's a prime
                 foundPrime = primeToCheck.IsPrime(1);
             }
+            rand.Dispose();
 
             // return new prime
             return primeToCheck;

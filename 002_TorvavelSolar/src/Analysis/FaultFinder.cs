@@ -94,6 +94,7 @@ namespace Torvavel.Solar.Analysis
             foreach (var valuePair in _args.IrrValues) {
                 var dateTime = valuePair.Key;
                 if (!_args.IrrValues.ContainsKey(dateTime) || !_args.PowerValues.ContainsKey(dateTime)) continue;
+                if (!_args.IrrValues[dateTime].Valid || !_args.PowerValues[dateTime].Valid) continue;
                 var irrValue = _args.IrrValues[dateTime].Value;
                 var powerValue = _args.PowerValues[dateTime].Value;
                 
@@ -255,7 +256,7 @@ namespace Torvavel.Solar.Analysis
                 if ((a.Value.Valid && a.Value.Value > MinimalIrLimit) || _args.PowerValues[a.Key].Value / 1000 > _args.MinimalInverterPowerFactor * _args.KWp)
                     return a.Key;
             }
-            return _args.IrrValues.OrderBy(x => x.Key).Select(x => x.Key).Last();
+            return _args.IrrValues.OrderBy(x => x.Key).Select(x => x.Key).First();
         }
 
         private Dictionary<DateTime, double> GetActualEnergy()

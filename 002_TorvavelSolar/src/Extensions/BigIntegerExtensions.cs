@@ -100,6 +100,7 @@ namespace Torvavel.Solar.Extensions
                 result = bytes.AsUnsignedBigInteger();
             }
             while (result < min || result > max);
+            rng.Dispose();
             return result;
         }
 

@@ -17,6 +17,14 @@ namespace Torvavel.Solar.Security
             CryptoServiceProvider.GetBytes(randomNumberBytes);
             BigInteger randomNumber = randomNumberBytes.AsUnsignedBigInteger(Conversion.Endian.Big);
 
+            // Numbers in the last, incomplete multiple of max are drawn again, so each remainder is equally likely.
+            var limit = BigInteger.Pow(256, randomNumberBytes.Length) / max * max;
+            while (randomNumber >= limit)
+            {
+                CryptoServiceProvider.GetBytes(randomNumberBytes);
+                randomNumber = randomNumberBytes.AsUnsignedBigInteger(Conversion.Endian.Big);
+            }
+
             if (randomNumber >= max)
                 return randomNumber % max;
 
@@ -32,9 +40,9 @@ namespace Torvavel.Solar.Security
 
         public static BigInteger CalculateB(BigInteger g, BigInteger b, BigInteger p)
         {
-            var g2 = g.Sign < 0 ? g.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.Big) : g;
-            var b2 = b.Sign < 0 ? b.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.Big) : b;
-            var p2 = p.Sign < 0 ? p.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.Big) : p;
+            var g2 = g.Sign < 0 ? g.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.Little) : g;
+            var b2 = b.Sign < 0 ? b.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.Little) : b;
+            var p2 = p.Sign < 0 ? p.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.Little) : p;
 
             var retVal = BigInteger.ModPow(g2, b2, p2);
             return retVal;
@@ -42,9 +50,9 @@ namespace Torvavel.Solar.Security
 
         public static BigInteger CalculateKey(BigInteger A, BigInteger b, BigInteger p)
         {
-            var A2 = A.Sign < 0 ? A.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.Big) : A;
-            var b2 = b.Sign < 0 ? b.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.Big) : b;
-            var p2 = p.Sign < 0 ? p.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.Big) : p;
+            var A2 = A.Sign < 0 ? A.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.Little) : A;
+            var b2 = b.Sign < 0 ? b.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.Little) : b;
+            var p2 = p.Sign < 0 ? p.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.Little) : p;
 
             var retVal = BigInteger.ModPow(A2, b2, p2);
             return retVal;

@@ -52,6 +52,8 @@ namespace Torvavel.Solar.Units
                 case Unit.Power_W:
                 case Unit.Power_10W:
                 case Unit.Power_kW:
+                case Unit.Power_MW:
+                case Unit.Power_GW:
                     return SensorType.Power;
 
                 case Unit.Pressure_mbar:
@@ -62,6 +64,7 @@ namespace Torvavel.Solar.Units
                 case Unit.Resistance_Ohm:
                 case Unit.Resistance_hOhm:
                 case Unit.Resistance_kOhm:
+                case Unit.Resistance_10kOhm:
                 case Unit.Resistance_100kOhm:
                 case Unit.Resistance_MOhm:
                     return SensorType.Resistance;
@@ -110,6 +113,7 @@ namespace Torvavel.Solar.Units
                     return SensorType.Percent;
 
                 case Unit.Charge_mAh:
+                case Unit.Charge_cAh:
                 case Unit.Charge_Ah:
                     return SensorType.Charge;
 
@@ -117,6 +121,9 @@ namespace Torvavel.Solar.Units
                 case Unit.Currency_c:
                 case Unit.Currency_d:
                 case Unit.Currency:
+                case Unit.Currency_k:
+                case Unit.Currency_Mio:
+                case Unit.Currency_Mrd:
                     return SensorType.Currency;
 
                 case Unit.CO2_g_per_kWh:

@@ -252,7 +252,7 @@ namespace Torvavel.Solar.Units
 
         public bool CanConvert(Unit from, Unit to)
         {
-            return _converters.Any(x => x.Key.Item1 == from && x.Key.Item2 == to);
+            return from == to || _converters.Any(x => x.Key.Item1 == from && x.Key.Item2 == to);
         }
     }
 }

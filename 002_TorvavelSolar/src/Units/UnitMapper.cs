@@ -97,7 +97,7 @@ namespace Torvavel.Solar.Units
 
         public static ushort GetValue(Unit unit)
         {
-            return UnitMap.Single(um => um.Value == unit).Key;
+            return UnitMap.First(um => um.Value == unit).Key;
         }
     }
 }
