@@ -1,8 +1,8 @@
 /*
  * Listens, from its creation until Dispose, on the process's broadcast UDP client for data
  * managers' replies and raises DaloBroadcastReceived for each reply BroadcastHelper can read.
- * The receive callback re-arms itself; once disposed, the pending receive still takes the next
- * datagram but drops it without raising the event or re-arming.
+ * The receive callback re-arms itself, also after a socket error; once disposed, the pending
+ * receive still takes the next datagram but drops it without raising the event or re-arming.
  */
 using System;
 using System.Net;
@@ -36,7 +36,9 @@ namespace Torvavel.SolarWeb.Live.SetupWizard
 
                 var udpClient = (UdpClient)ar.AsyncState;
                 IPEndPoint sender = null;
-                var bytes = udpClient.EndReceive(ar, ref sender);
+                byte[] bytes;
+                try { bytes = udpClient.EndReceive(ar, ref sender); }
+                catch (SocketException) { udpClient.BeginReceive(Received, udpClient); throw; }
                 udpClient.BeginReceive(Received, udpClient);
 
                 var message = Encoding.UTF8.GetString(bytes);

@@ -7,7 +7,7 @@
  * ways becomes one entry, and whichever source wrote last sets its access-point flags.
  * StartDiscovering must run first because it sets the running flag, arms the first receive and
  * starts the loop. StopDiscovering only clears that flag, which both the loop and the callback
- * check.
+ * check; a restart before they see it keeps the pending receive and leaves only the newest loop.
  */
 using System;
 using System.Collections.Generic;
@@ -63,6 +63,14 @@ namespace Torvavel.SolarWeb.Live.SetupWizard
         /// </summary>
         private bool _isRunning;
         /// <summary>
+        /// The thread of the newest search loop; an older loop ends at its next check.
+        /// </summary>
+        private Thread _searchThread;
+        /// <summary>
+        /// Whether a receive is pending, so that a restart does not arm a second one.
+        /// </summary>
+        private bool _isReceiving;
+        /// <summary>
         /// Gets a value indicating whether this instance is running.
         /// </summary>
         /// <value><c>true</c> if this instance is running; otherwise, <c>false</c>.</value>
@@ -111,7 +119,7 @@ namespace Torvavel.SolarWeb.Live.SetupWizard
         {
             // The list is cleared before the collector check, so a finder without a collector
             // still empties its list.
-            _dataManagers.Clear();
+            lock (LockObject) _dataManagers.Clear();
 
             // Without a collector no flag is set, no receive is armed and no thread starts, so
             // IsRunning stays false.
@@ -124,9 +132,14 @@ namespace Torvavel.SolarWeb.Live.SetupWizard
             _udpClient = BroadcastUdpClient.Instance.UdpClient;
             // The client is passed as the async state so that the callback can end and re-arm the
             // receive on that same client.
-            _udpClient.BeginReceive(BroadcastReceived, _udpClient);
+            lock (LockObject)
+            {
+                if (!_isReceiving) _udpClient.BeginReceive(BroadcastReceived, _udpClient);
+                _isReceiving = true;
+            }
 
-            (new Thread(StartDataManagerSearch)).Start();
+            _searchThread = new Thread(StartDataManagerSearch);
+            _searchThread.Start();
         }
 
 
@@ -146,7 +159,7 @@ namespace Torvavel.SolarWeb.Live.SetupWizard
         private void StartDataManagerSearch()
         {
             // Each pass takes at least 5000 ms, and 10000 ms when no adapters are found.
-            while (_isRunning)
+            while (_isRunning && _searchThread == Thread.CurrentThread)
             {
                 try
                 {
@@ -155,7 +168,7 @@ namespace Torvavel.SolarWeb.Live.SetupWizard
                     // list is reported again after the later sleep.
                     if (networkAdapterInfos == null || !networkAdapterInfos.Any())
                     {
-                        _dataManagers.Clear();
+                        lock (LockObject) _dataManagers.Clear();
                         OnDataManagerListUpdated(_dataManagers);
 
                         Thread.Sleep(BroadcastTimeout);
@@ -244,16 +257,22 @@ namespace Torvavel.SolarWeb.Live.SetupWizard
             {
                 // Once stopped, the callback returns without EndReceive or re-arming, which ends
                 // the receive chain.
-                if (!_isRunning) return;
+                lock (LockObject)
+                {
+                    if (!_isRunning) { _isReceiving = false; return; }
+                }
 
                 var socket = (UdpClient)ar.AsyncState;
                 // EndReceive writes the sender's endpoint into the _receiveEp field, replacing it
                 // on every datagram.
-                var deviceBytes = socket.EndReceive(ar, ref _receiveEp);
+                byte[] deviceBytes;
+                try { deviceBytes = socket.EndReceive(ar, ref _receiveEp); }
+                catch (SocketException) { socket.BeginReceive(BroadcastReceived, socket); throw; }
 
 
                 // The receive is re-armed before parsing, so a failure below does not stop the
-                // next datagram. An exception from EndReceive skips this step and ends the chain.
+                // next datagram. A socket error from EndReceive, such as a port-unreachable reply
+                // to an earlier send, re-arms it too before it is logged.
                 socket.BeginReceive(BroadcastReceived, socket);
 
                 // broadcast reply, looking for a dalo device

@@ -203,6 +203,7 @@ namespace Torvavel.SolarWeb.Live.SetupWizard
 
         public void Dispose()
         {
+            NetworkChange.NetworkAddressChanged -= _networkAddressChangedEventHandler;
             this.ConnectionStatusUpdated = null;
         }
 

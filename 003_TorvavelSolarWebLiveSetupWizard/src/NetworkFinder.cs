@@ -30,8 +30,9 @@ namespace Torvavel.SolarWeb.Live.SetupWizard
 
         private void OnNetworkListUpdated(bool success, IEnumerable<ConnectionInfo> connectionInfos, Exception exception)
         {
-            if (NetworkListUpdated != null)
-                this.NetworkListUpdated(this, new NetworkListUpdateEventArgs
+            var handler = NetworkListUpdated;
+            if (handler != null)
+                handler(this, new NetworkListUpdateEventArgs
                     {
                         Success = success,
                         ConnectionInfos = connectionInfos,
@@ -55,8 +56,11 @@ namespace Torvavel.SolarWeb.Live.SetupWizard
             IsRunning = true;
             Task.Factory.StartNew(async () =>
             {
-                UpdateNetworkList();
-                await Task.Delay(5 * 1000);
+                while (IsRunning)
+                {
+                    UpdateNetworkList();
+                    await Task.Delay(5 * 1000);
+                }
             });
         }
         #endregion

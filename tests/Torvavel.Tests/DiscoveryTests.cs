@@ -94,6 +94,27 @@ namespace Torvavel.Tests
         }
 
         [Fact]
+        public void DataManagerFinderRestartedRunsOneLoop()
+        {
+            var reports = new BlockingCollection<int>();
+            var finder = new DataManagerFinder(new NetworkInfoCollector());
+            finder.DataManagerListUpdated += (sender, e) => reports.Add(0);
+            finder.StartDiscovering();
+            int report;
+            Assert.True(reports.TryTake(out report, 5000));
+            finder.StopDiscovering();
+            finder.StartDiscovering();
+
+            // In 12 s the new loop reports at once and twice after 10 s, the old one once as it ends.
+            Thread.Sleep(12000);
+            finder.StopDiscovering();
+            Assert.Equal(4, reports.Count);
+
+            Send("127.0.0.1", Reply("240.3", 1));
+            Thread.Sleep(500);
+        }
+
+        [Fact]
         public void DataManagerFinderWithoutCollectorDoesNotRun()
         {
             var finder = new DataManagerFinder(null);

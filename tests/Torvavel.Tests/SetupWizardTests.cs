@@ -77,7 +77,7 @@ namespace Torvavel.Tests
             Assert.True(info.IsSwitchToClientMode);
             Assert.False(info.IsSwitchToComplete);
 
-            info.Update(new DaloBroadcastInfo(new DaloId("1"), IPAddress.Loopback, 1));
+            info.Update(new DaloBroadcastInfo(new DaloId("1"), IPAddress.Loopback, 0));
             Assert.True(info.IsSwitchToComplete);
             Assert.Equal("1", info.ToString());
 

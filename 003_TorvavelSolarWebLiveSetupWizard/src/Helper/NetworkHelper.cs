@@ -25,11 +25,13 @@ namespace Torvavel.SolarWeb.Live.SetupWizard.Helper
         {
             try
             {
-                Ping myPing = new Ping();
-                var pingBuffer = new byte [32];
-                var pingOption = new PingOptions();
-                var pingReply = myPing.Send("www.google.com", 1000, pingBuffer, pingOption);
-                return (pingReply != null && pingReply.Status == IPStatus.Success);
+                using (Ping myPing = new Ping())
+                {
+                    var pingBuffer = new byte [32];
+                    var pingOption = new PingOptions();
+                    var pingReply = myPing.Send("www.google.com", 1000, pingBuffer, pingOption);
+                    return (pingReply != null && pingReply.Status == IPStatus.Success);
+                }
             }
             catch
             {
@@ -73,6 +75,8 @@ namespace Torvavel.SolarWeb.Live.SetupWizard.Helper
 
                         if (availableNetworks.Any(n => n.ProfileName == profileName && n.ProfileXml != null))
                             continue;
+                        if (profileXml != null)
+                            availableNetworks.RemoveAll(n => n.ProfileName == profileName);
 
                         availableNetworks.Add(new ConnectionInfo
                         {
@@ -337,7 +341,7 @@ namespace Torvavel.SolarWeb.Live.SetupWizard.Helper
         /// <returns></returns>
         private static string GetStringForSsid(Wlan.Dot11Ssid ssidParam)
         {
-            return Encoding.ASCII.GetString(ssidParam.SSID, 0, (int)ssidParam.SSIDLength);
+            return Encoding.UTF8.GetString(ssidParam.SSID, 0, (int)ssidParam.SSIDLength);
         }
 
         /// <summary>

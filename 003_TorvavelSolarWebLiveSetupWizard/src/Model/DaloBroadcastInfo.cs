@@ -102,7 +102,7 @@ namespace Torvavel.SolarWeb.Live.SetupWizard.Model
         {
             get
             {
-                return (this.CurrentPart.HasValue && this.PrevPart.HasValue && this.PrevPart.Value == 2 && this.CurrentPart.Value == 1);
+                return (this.CurrentPart.HasValue && this.PrevPart.HasValue && this.PrevPart.Value == 2 && this.CurrentPart.Value == 0);
             }
         }
         #endregion
