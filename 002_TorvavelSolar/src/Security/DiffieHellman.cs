@@ -17,7 +17,8 @@ namespace Torvavel.Solar.Security
             CryptoServiceProvider.GetBytes(randomNumberBytes);
             BigInteger randomNumber = randomNumberBytes.AsUnsignedBigInteger(Conversion.Endian.Big);
 
-            // Numbers in the last, incomplete multiple of max are drawn again, so each remainder is equally likely.
+            // Numbers in the last, incomplete multiple of max are drawn again, so each remainder is
+            // equally likely.
             var limit = BigInteger.Pow(256, randomNumberBytes.Length) / max * max;
             while (randomNumber >= limit)
             {

@@ -1,9 +1,9 @@
 /*
  * Computes a one-byte check value over binary data: for each byte, the running value becomes the
- * entry of a fixed 256-entry table at that byte XOR the running value. Callers either feed bytes step by step into an
- * instance (Clear, Add, AddRange, then read Crc) or use the static GetCrc overloads. Those
- * overloads build a throwaway instance or fold the table in the same way, so both paths give the
- * same value for the same bytes.
+ * entry of a fixed 256-entry table at that byte XOR the running value. Callers either feed bytes
+ * step by step into an instance (Clear, Add, AddRange, then read Crc) or use the static GetCrc
+ * overloads. Those overloads build a throwaway instance or fold the table in the same way, so
+ * both paths give the same value for the same bytes.
  */
 using System.Collections.Generic;
 using System.Linq;
