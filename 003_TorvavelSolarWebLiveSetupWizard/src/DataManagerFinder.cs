@@ -264,10 +264,11 @@ namespace Torvavel.SolarWeb.Live.SetupWizard
 
                 var socket = (UdpClient)ar.AsyncState;
                 // EndReceive writes the sender's endpoint into the _receiveEp field, replacing it
-                // on every datagram.
+                // on every datagram, so its address is read before the next receive is armed.
                 byte[] deviceBytes;
                 try { deviceBytes = socket.EndReceive(ar, ref _receiveEp); }
                 catch (SocketException) { socket.BeginReceive(BroadcastReceived, socket); throw; }
+                var senderIpAddress = _receiveEp != null ? _receiveEp.Address : null;
 
 
                 // The receive is re-armed before parsing, so a failure below does not stop the
@@ -277,7 +278,6 @@ namespace Torvavel.SolarWeb.Live.SetupWizard
 
                 // broadcast reply, looking for a dalo device
                 var deviceReplyString = Encoding.UTF8.GetString(deviceBytes);
-                var senderIpAddress = _receiveEp != null ? _receiveEp.Address : null;
 
                 Logger.InfoFormat("DataManagerFinder - BroadcastReceived [IPAddress: {0}; Message: {1}]",
                         senderIpAddress != null ? senderIpAddress.ToString() : "NULL", deviceReplyString);
