@@ -73,6 +73,8 @@ namespace Torvavel.Tests
             Send("127.0.0.3", Reply("240.1", 1));
             Send("127.0.0.1", Reply("240.2", 0));
             Send("127.0.0.1", "garbage");
+            // Replies are handled in parallel, so the later state comes once the first is in.
+            Thread.Sleep(200);
             Send("127.0.0.3", Reply("240.1", 2));
             Assert.True(lists.TryTake(out list, 15000));
             finder.StopDiscovering();
