@@ -85,10 +85,9 @@ namespace Torvavel.Solar.Analysis
 
             // ------------------actual power quotients 
             var pqa = GetActualPowerQuotientsWithVoltage();
-            var pqasday = pqa;
 
             // ------------ calculate average power quotient
-            _args.AveragePowerQuotient = (!Double.IsNaN(_args.AveragePowerQuotient)) ? _args.AveragePowerQuotient : GetAveragePowerQuotient(pqasday);
+            _args.AveragePowerQuotient = (!Double.IsNaN(_args.AveragePowerQuotient)) ? _args.AveragePowerQuotient : GetAveragePowerQuotient(pqa);
 
             res.Errors = new List<Error>();
             foreach (var valuePair in _args.IrrValues) {
@@ -143,14 +142,14 @@ namespace Torvavel.Solar.Analysis
             foreach (var irrValues in _args.IrrValues)
             {
                 var dateTime = irrValues.Key;
-                var irrdiationDatapoint = irrValues.Value;
+                var irradiationDataPoint = irrValues.Value;
                 var pvalue = 0.0;
                 if (_args.PowerValues.ContainsKey(irrValues.Key) && _args.PowerValues[irrValues.Key].Valid)
                 {
                     pvalue = _args.PowerValues[irrValues.Key].Value;
                 }
                 
-                if (irrdiationDatapoint.Valid && irrdiationDatapoint.Value <= MinimalIrLimit && pvalue / 1000 < _args.MinimalInverterPowerFactor * _args.KWp)
+                if (irradiationDataPoint.Valid && irradiationDataPoint.Value <= MinimalIrLimit && pvalue / 1000 < _args.MinimalInverterPowerFactor * _args.KWp)
                 {
                     voltages.Remove(dateTime);
                     powerQuotientsVoltage.Remove(dateTime);

@@ -73,9 +73,9 @@ namespace Torvavel.Solar.Analysis
 
         public bool IsValid()
         {
-            return HasIrridationValues()
+            return HasIrradiationValues()
                    && HasPowerValues()
-                   && HasTempeKoeff()
+                   && HasPowerTempKoeff()
                    && IsNormalizedIntervalSet()
                    && (HasTemperatureValues() || HasVoltageValues());
         }
@@ -85,7 +85,7 @@ namespace Torvavel.Solar.Analysis
             return NormalizeInterval != TimeSpan.Zero;
         }
 
-        private bool HasTempeKoeff()
+        private bool HasPowerTempKoeff()
         {
             return PowerTempKoeff != 0;
         }
@@ -95,7 +95,7 @@ namespace Torvavel.Solar.Analysis
             return !IsNullOrEmpty(PowerValues);
         }
 
-        private bool HasIrridationValues()
+        private bool HasIrradiationValues()
         {
             return !IsNullOrEmpty(IrrValues);
         }
