@@ -65,7 +65,6 @@ namespace Torvavel.Solar.Extensions
             {
                 BigInteger a = GetRandomBigInteger(2, possiblePrime - 2, possiblePrime.ToByteArray().Count());
                 BigInteger result = BigInteger.ModPow(a, d, possiblePrime);
-                BigInteger.ModPow(a, d, possiblePrime);
                 if (result != 1 && result != possiblePrime - 1)
                 {
                     for (var r = 0; r <= s - 1; r++)

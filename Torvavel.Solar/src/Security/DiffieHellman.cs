@@ -11,9 +11,9 @@ namespace Torvavel.Solar.Security
 
         public static BigInteger GetBigRandomNumber(BigInteger max)
         {
-            byte[] bStorage = max.AsByteArray(Conversion.Endian.Big);
+            byte[] maxBytes = max.AsByteArray(Conversion.Endian.Big);
 
-            var randomNumberBytes = new byte[bStorage.Length];
+            var randomNumberBytes = new byte[maxBytes.Length];
             CryptoServiceProvider.GetBytes(randomNumberBytes);
             BigInteger randomNumber = randomNumberBytes.AsUnsignedBigInteger(Conversion.Endian.Big);
 
@@ -35,8 +35,7 @@ namespace Torvavel.Solar.Security
 
         public static BigInteger CalculateA(BigInteger g, BigInteger a, BigInteger p)
         {
-            var retVal = BigInteger.ModPow(g, a, p);
-            return retVal;
+            return BigInteger.ModPow(g, a, p);
         }
 
         public static BigInteger CalculateB(BigInteger g, BigInteger b, BigInteger p)
@@ -45,8 +44,7 @@ namespace Torvavel.Solar.Security
             var b2 = b.Sign < 0 ? b.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.Little) : b;
             var p2 = p.Sign < 0 ? p.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.Little) : p;
 
-            var retVal = BigInteger.ModPow(g2, b2, p2);
-            return retVal;
+            return BigInteger.ModPow(g2, b2, p2);
         }
 
         public static BigInteger CalculateKey(BigInteger A, BigInteger b, BigInteger p)
@@ -55,8 +53,7 @@ namespace Torvavel.Solar.Security
             var b2 = b.Sign < 0 ? b.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.Little) : b;
             var p2 = p.Sign < 0 ? p.ToByteArray().AsUnsignedBigInteger(Conversion.Endian.Little) : p;
 
-            var retVal = BigInteger.ModPow(A2, b2, p2);
-            return retVal;
+            return BigInteger.ModPow(A2, b2, p2);
         }
     }
 }
