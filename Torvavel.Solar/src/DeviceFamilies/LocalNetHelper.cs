@@ -108,8 +108,8 @@ namespace Torvavel.Solar.DeviceFamilies
         {
             var inverterXmlItem = new InverterXmlListItem();
 
-            var deviceType = Convert.ToInt32(GetValueFromElement(xElement, "device_family"));
-            inverterXmlItem.InverterFamily = inverterFamilies.GetValueOrDefault(deviceType);
+            var deviceFamily = Convert.ToInt32(GetValueFromElement(xElement, "device_family"));
+            inverterXmlItem.InverterFamily = inverterFamilies.GetValueOrDefault(deviceFamily);
 
             inverterXmlItem.DeviceType = Convert.ToByte(xElement.Attribute("Nr").Value);
             inverterXmlItem.ProductNameOfficial = GetValueFromElement(xElement, "product_name_official");
@@ -344,7 +344,7 @@ namespace Torvavel.Solar.DeviceFamilies
             try
             {
                 var info = GetDeviceInfo((byte)nodeType, (byte)deviceType);
-                return $"{info.ProductName.Replace("Torvavel ", "")}";
+                return info.ProductName.Replace("Torvavel ", "");
             }
             catch
             {

@@ -23,8 +23,8 @@ namespace Torvavel.Solar.Firmware
 
                     var data = reader.ReadBytes(GetDataLength(header, fs.Length));
                     var crcAes = reader.ReadUInt32(Endian.Big);
-                    var sequrityHeader = new FirmwareBlock(header, data);
-                    blocks.Add(sequrityHeader);
+                    var block = new FirmwareBlock(header, data);
+                    blocks.Add(block);
                 } while (nextHeaderAddress != 0xFFFFFFFF);
             }
 
@@ -46,8 +46,8 @@ namespace Torvavel.Solar.Firmware
 
                     var data = reader.ReadBytes(GetDataLength(header, bytes.Length));
                     var crcAes = reader.ReadUInt32(Endian.Big);
-                    var sequrityHeader = new FirmwareBlock(header, data);
-                    blocks.Add(sequrityHeader);
+                    var block = new FirmwareBlock(header, data);
+                    blocks.Add(block);
                 } while (nextHeaderAddress != 0xFFFFFFFF);
             }
 

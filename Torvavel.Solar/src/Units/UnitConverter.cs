@@ -120,8 +120,8 @@ namespace Torvavel.Solar.Units
                 var unit = units[i];
                 for (int j = i; j < units.Length; j++)
                 {
-                    var factor = units[j];
-                    AddFactor(unit, factor, factors[i] / factors[j]);
+                    var otherUnit = units[j];
+                    AddFactor(unit, otherUnit, factors[i] / factors[j]);
                 }
             }
         }
