@@ -57,7 +57,7 @@ namespace Torvavel.SolarWeb.Live.SetupWizard
         /// <summary>
         /// The receive ep
         /// </summary>
-        private IPEndPoint _receiveEp = new IPEndPoint(IPAddress.Any, 50050);
+        private IPEndPoint _receiveEp = new IPEndPoint(IPAddress.Any, BroadcastUdpClient.ReplyPort);
         /// <summary>
         /// The _is running
         /// </summary>
