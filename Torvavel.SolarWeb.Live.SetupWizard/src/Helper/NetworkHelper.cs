@@ -191,15 +191,15 @@ namespace Torvavel.SolarWeb.Live.SetupWizard.Helper
                 // Gets all network interfaces
                 var networkInterfaces = NetworkInterface.GetAllNetworkInterfaces();
                 // Exclude loopback and tunnel interfaces
-                var wlanNetworkInterfaces =
+                var includedNetworkInterfaces =
                     networkInterfaces.Where(
                       ni => (ni.NetworkInterfaceType != NetworkInterfaceType.Loopback &&
                             ni.NetworkInterfaceType != NetworkInterfaceType.Tunnel)).ToList();
 
                 Logger.DebugFormat("NetworkHelper - GetNetworkInterfaces finished: {0} interfaces found", 
-                    wlanNetworkInterfaces.Count());
+                    includedNetworkInterfaces.Count());
 
-                return wlanNetworkInterfaces;
+                return includedNetworkInterfaces;
             }
             catch (Exception ex)
             {
@@ -287,9 +287,9 @@ namespace Torvavel.SolarWeb.Live.SetupWizard.Helper
                 var broadcastAddress = IPAddress.Any;
                 if (unicastAddress != null && unicastAddress.Address != null && unicastAddress.IPv4Mask != null)
                 {
-                    int ipAdress = BitConverter.ToInt32(unicastAddress.Address.GetAddressBytes(), 0);
+                    int ipAddress = BitConverter.ToInt32(unicastAddress.Address.GetAddressBytes(), 0);
                     int ipMaskV4 = BitConverter.ToInt32(unicastAddress.IPv4Mask.GetAddressBytes(), 0);
-                    int broadCastIpAddress = ipAdress | ~ipMaskV4;
+                    int broadCastIpAddress = ipAddress | ~ipMaskV4;
 
                     byte[] broadCastIpAddressBytes = BitConverter.GetBytes(broadCastIpAddress);
 
@@ -366,8 +366,7 @@ namespace Torvavel.SolarWeb.Live.SetupWizard.Helper
             string hex = String.Empty;
             foreach (char input in asciiString)
             {
-                int value = input;
-                hex += String.Format("{0:x2}", Convert.ToUInt32(value.ToString(System.Globalization.CultureInfo.InvariantCulture)));
+                hex += String.Format("{0:x2}", (int)input);
             }
             return hex;
         }
